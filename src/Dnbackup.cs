@@ -82,7 +82,7 @@ namespace DatabaseBackup
             {
                 Ftp2 ftp = new Ftp2();
                 bool success = ftp.UnlockComponent("FTP_UNLOCK_CODE");
-                ftp.Hostname = "backup.example";
+                ftp.Hostname = System.Configuration.ConfigurationManager.AppSettings["FtpHostname"];
                 ftp.Username = "FTP_USERNAME";
                 ftp.Password = "FTP_PASSWORD";
                 ftp.Port = 21;
