@@ -3,8 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net.Sockets;
-using System.Threading;
 using Microsoft.Win32;
 using Xunit;
 
@@ -24,21 +22,15 @@ namespace DatabaseBackup
             Directory.CreateDirectory(uploads);
             Directory.CreateDirectory(Path.Combine(folder, "c:/dnpr/DynamicST"));
             Environment.CurrentDirectory = folder;
-            server = Process.Start("/usr/bin/python3", "-m pyftpdlib -i 127.0.0.1 -p 21 -w -u FTP_USERNAME -P FTP_PASSWORD -d ftp");
-            for (int tries = 0; ; tries++)
-            {
-                try
-                {
-                    new TcpClient("127.0.0.1", 21).Close();
-                    break;
-                }
-                catch (SocketException)
-                {
-                    if (tries == 100)
-                        throw;
-                    Thread.Sleep(100);
-                }
-            }
+            ProcessStartInfo start = new ProcessStartInfo("/usr/bin/python3", "-m pyftpdlib -i 127.0.0.1 -p 21 -w -u FTP_USERNAME -P FTP_PASSWORD -d ftp");
+            start.UseShellExecute = false;
+            start.RedirectStandardError = true;
+            server = Process.Start(start);
+            // Logged once it listens; if port 21 is taken, the stream ends first and the test fails.
+            string line;
+            do
+                line = server.StandardError.ReadLine();
+            while (!line.Contains(">>> starting FTP server"));
         }
 
         public void Dispose()
