@@ -38,7 +38,7 @@ namespace DatabaseBackup
                 // back.
                 MessageBox.Show(e.Message.ToString());
             }
-            return saverk.ToString();
+            return Convert.ToString(saverk);
         }
     }
 }

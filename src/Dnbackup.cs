@@ -73,6 +73,8 @@ namespace DatabaseBackup
             success = zip.AppendFiles("c:/dnpr/DynamicST/Layout.xml", false);
             
             success = zip.WriteZipAndClose();
+            if (!success)
+                File.Delete(backupptah);
 
         }
         public void Uploadatftp()
@@ -83,8 +85,8 @@ namespace DatabaseBackup
                 Ftp2 ftp = new Ftp2();
                 bool success = ftp.UnlockComponent("FTP_UNLOCK_CODE");
                 ftp.Hostname = System.Configuration.ConfigurationManager.AppSettings["FtpHostname"];
-                ftp.Username = "FTP_USERNAME";
-                ftp.Password = "FTP_PASSWORD";
+                ftp.Username = System.Configuration.ConfigurationManager.AppSettings["FtpUsername"];
+                ftp.Password = System.Configuration.ConfigurationManager.AppSettings["FtpPassword"];
                 ftp.Port = 21;
                 ftp.Passive = true;
                 ftp.Connect();
