@@ -16,7 +16,7 @@ namespace DatabaseBackup
         /// instance's lifetime.
         /// </summary>
         string filenameS = DNRegistry.GetRegistryValue("Terminal") + "-" + DNRegistry.GetRegistryValue("shop")+"-stdatabase.zip";
-        string backupptah= "c:\\dnpr\\Stbackup\\" + DNRegistry.GetRegistryValue("Terminal") + "-" + DNRegistry.GetRegistryValue("shop") + "-stdatabase.zip";
+        string backupPath= "c:\\dnpr\\Stbackup\\" + DNRegistry.GetRegistryValue("Terminal") + "-" + DNRegistry.GetRegistryValue("shop") + "-stdatabase.zip";
 
         public void CreateDatabaseBackup()
         {
@@ -62,7 +62,7 @@ namespace DatabaseBackup
                 Directory.CreateDirectory("c:\\dnpr\\Stbackup");
 
             DateTime previousMonth = System.DateTime.Now.AddMonths(-1);
-            success = zip.NewZip(backupptah);
+            success = zip.NewZip(backupPath);
             success = zip.AppendFiles("c:/dnpr/DynamicST/*.bak", false);
             // Month is padded to two digits, so March 2024 matches Log202403*.txt.
             success = zip.AppendFiles("c:/dnpr/DynamicST/Log" + System.DateTime.Now.Year.ToString() + System.DateTime.Now.Month.ToString("00") + "*.txt", true);
@@ -74,13 +74,13 @@ namespace DatabaseBackup
             
             success = zip.WriteZipAndClose();
             if (!success)
-                File.Delete(backupptah);
+                File.Delete(backupPath);
 
         }
         public void Uploadatftp()
         {
             // Upload depends on CreateBackupFile having written the archive at the same path.
-            if (File.Exists(backupptah))
+            if (File.Exists(backupPath))
             {
                 Ftp2 ftp = new Ftp2();
                 bool success = ftp.UnlockComponent("FTP_UNLOCK_CODE");
@@ -93,7 +93,7 @@ namespace DatabaseBackup
 
                 if (ftp.IsConnected)
                 {
-                    success = ftp.PutFile(backupptah, "/ToSupport/Stdatabasebackup/"+filenameS);
+                    success = ftp.PutFile(backupPath, "/ToSupport/Stdatabasebackup/"+filenameS);
                 }
                 ftp.Disconnect();
             }       
