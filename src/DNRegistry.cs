@@ -36,7 +36,7 @@ namespace DatabaseBackup
             {
                 // Errors are shown to the user rather than thrown, so callers still get a string
                 // back.
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
             }
             return Convert.ToString(saverk);
         }
